@@ -1,5 +1,6 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
+using System.Windows;
 
 namespace DJDesk.ViewModel
 {
@@ -24,6 +25,26 @@ namespace DJDesk.ViewModel
         public MainViewModel()
         {
 
+        }
+
+        Visibility moreControlVis = Visibility.Collapsed;
+        /// <summary>
+        /// Shows the about panel.
+        /// </summary>
+        public Visibility MoreControlVis
+        {
+            get { return moreControlVis; }
+            set { Set(ref moreControlVis, value); }
+        }
+
+        Visibility setControlVis = Visibility.Collapsed;
+        /// <summary>
+        /// Shows the settings panel.
+        /// </summary>
+        public Visibility SetControlVis
+        {
+            get { return setControlVis; }
+            set { Set(ref setControlVis, value); }
         }
       
     }

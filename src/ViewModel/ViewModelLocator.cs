@@ -23,6 +23,7 @@ namespace DJDesk.ViewModel
 
             SimpleIoc.Default.Register<MainViewModel>();
             SimpleIoc.Default.Register<DJControlPanelViewModel>();
+            SimpleIoc.Default.Register<Help.LinkHandler>();
         }
 
         /// <summary>
