@@ -330,6 +330,7 @@ namespace DJDesk.ViewModel
         private void OnRemoveSoundTrack(int obj)
         {
             this.SoundPlayers[obj].UnloadSoundTrack();
+            Messenger.Default.Send(new SoundPlayer_Stop() { RecordChannelNo = obj });
             if(obj==0)
             {
                 this.SoundTrack1SpeedRate = 1;
