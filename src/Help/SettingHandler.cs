@@ -143,7 +143,7 @@ namespace DJDesk.Help
                 {
                     // Passing a string only looks up the item and does not set Language again, so
                     // this does not loop back into this setter.
-                    this.CurrentItem = _language;
+                    this.CurrentItem = expectedItem.RegionCode;
                 }
 
                 LanguageChangedHandler?.Invoke(value);
