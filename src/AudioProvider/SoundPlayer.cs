@@ -89,12 +89,11 @@ namespace DJDesk.AudioProvider
         {
             lock (recordSync)
             {
-                Recoding = false;
                 if (take == null)
                 {
                     Record();
-                    Recoding = false;
                 }
+                Recoding = false;
                 take.Dispose();
                 take = null;
                 using (var file = File.OpenRead(takePath))
