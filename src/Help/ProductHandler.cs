@@ -104,7 +104,7 @@ namespace DJDesk.Help
                 {
                     return "https://www.apps.example/moreapps/privacy_policy/dj3/policy_cn.html";
                 }
-                return "https://www.apps.example/moreapps/privacy_policy/dj3/policy_cn.html";
+                return "https://www.apps.example/moreapps/privacy_policy/dj3/policy_en.html";
             }
         }
 

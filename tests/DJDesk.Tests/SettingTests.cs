@@ -1,7 +1,10 @@
 using DJDesk.Help;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Text;
 using Xunit;
 
@@ -45,6 +48,23 @@ namespace DJDesk.Tests
 
             Assert.True(products.Count >= 2);
             Assert.All(products, p => Assert.False(string.IsNullOrEmpty((string)p["MultiLanguageDictionary"]["en-US"]["DisplayName"])));
+        }
+
+        [Fact]
+        public void PrivacyPolicyLinkFollowsTheLanguage()
+        {
+            // The constructor needs WPF, so the handler is made bare and told of the language
+            // change as SettingHandler tells it.
+            var about = (ProductHandler)FormatterServices.GetUninitializedObject(typeof(ProductHandler));
+            about.ProductsObservableCollection = new ObservableCollection<ProductModel>();
+            var languageChanged = typeof(ProductHandler).GetMethod("LanguageChangedEventHandler", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            languageChanged.Invoke(about, new object[] { "zh-CN" });
+            string chinese = about.PrivacyPolicy_Value;
+            languageChanged.Invoke(about, new object[] { "en-US" });
+
+            Assert.NotEqual(chinese, about.PrivacyPolicy_Value);
+            Assert.EndsWith("policy_en.html", about.PrivacyPolicy_Value);
         }
     }
 }
