@@ -66,11 +66,12 @@ namespace DJDesk.Controls
         }
 
         /// <summary>
-        /// Handlers and message registrations are attached here, after the template is applied. The
-        /// control stays disabled until its channel reports a loaded file.
+        /// Handlers and message registrations are attached here, on the first load only, after the
+        /// template is applied. The control stays disabled until its channel reports a loaded file.
         /// </summary>
         private void Record_Loaded(object sender, RoutedEventArgs e)
         {
+            this.Loaded -= Record_Loaded;
             MouseLeftButtonDown += OnMouseLeftButtonDown;
             MouseUp += OnMouseUp;
             MouseMove += OnMouseMove;
@@ -130,7 +131,7 @@ namespace DJDesk.Controls
             if (Mouse.Captured == this)
             {
                 Point mousePosition = Mouse.GetPosition(this);
-                Point center = new Point(this.ActualHeight / 2, this.ActualWidth / 2);
+                Point center = new Point(this.ActualWidth / 2, this.ActualHeight / 2);
 
                 double angle = Math.Atan2(mousePosition.Y - center.Y, mousePosition.X - center.X) * 180 / Math.PI;
 
