@@ -11,7 +11,7 @@ namespace DJDesk.Help
             {
                 // Opens the URL or mailto: link with the shell's default handler. Any failure
                 // returns false instead of throwing.
-                Process.Start(url);
+                Process.Start(url)?.Dispose();
                 return true;
             }
             catch (System.Exception)
