@@ -180,17 +180,15 @@ namespace DJDesk.Help
         /// <param name="filepath"></param>
         private string GetFileJson(string filepath)
         {
-            string json = string.Empty;
             // FileShare.ReadWrite lets the file be read while another handle has it open for
             // writing. A missing file throws.
             using (FileStream fs = new FileStream(filepath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 using (StreamReader sr = new StreamReader(fs, System.Text.Encoding.GetEncoding("utf-8")))
                 {
-                    json = sr.ReadToEnd().ToString();
+                    return sr.ReadToEnd();
                 }
             }
-            return json;
         }
 
         /// <summary>
