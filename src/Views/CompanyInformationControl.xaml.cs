@@ -11,7 +11,7 @@ namespace DJDesk.Views
         {
             InitializeComponent();
         }
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void Link_Click(object sender, RoutedEventArgs e)
         {
             if (sender is Button button)
             {
@@ -19,7 +19,7 @@ namespace DJDesk.Views
             }
         }
 
-        private void Button_Click_1(object sender, RoutedEventArgs e)
+        private void Back_Click(object sender, RoutedEventArgs e)
         {
             // The back button hides this page and shows the settings panel.
             App.Locator.Main.MoreControlVis = Visibility.Collapsed;
