@@ -12,7 +12,7 @@ using Xunit;
 namespace DJDesk.Tests
 {
     /// <summary>
-    /// The jobs of the two decks, through the view model the program's locator hands out, on the
+    /// What the two decks do, through the view model the program's locator hands out, on the
     /// stand-in sound card. Each test starts with both decks emptied.
     /// </summary>
     public class DeckTests
